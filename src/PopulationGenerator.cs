@@ -1,0 +1,772 @@
+using UnityEngine;
+
+namespace PopulationEngine
+{
+	[AddComponentMenu("POPULATION ENGINE/Population Generator")]
+	public class PopulationGenerator : PopulationBase
+	{
+		/// <summary>
+		/// Unity calls this only in the editor, every time the Scene view repaints, so nothing here
+		/// runs in a player build.
+		/// </summary>
+		private void OnDrawGizmos()
+		{
+		}
+
+		public Transform GetRandomWaypoint(int index)
+		{
+			return null;
+		}
+
+		private void InitializeSpawnPool()
+		{
+		}
+
+		private void ClearSpawnedObjects()
+		{
+		}
+
+		public Vector3 GetNextWaypointPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		private bool HasObjectWithTag(string tag)
+		{
+			return false;
+		}
+
+		public int GetPreviousWaypointIndex(int waypointIndex)
+		{
+			return 0;
+		}
+
+		public void StopGenerating()
+		{
+		}
+
+		public void PauseGenerating()
+		{
+		}
+
+		private Vector3 GetSpawnPosition()
+		{
+			return Vector3.zero;
+		}
+
+		private Vector3 GetRandomPointInRadius()
+		{
+			return Vector3.zero;
+		}
+
+		public bool IsLastWaypoint(int waypointIndex)
+		{
+			return false;
+		}
+
+		public Vector3 GetPreviousWaypointPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		private void SpawnWave()
+		{
+		}
+
+		private Vector3 GetFormationPositionX()
+		{
+			return Vector3.zero;
+		}
+
+		public void ResumeGenerating()
+		{
+		}
+
+		private void SpawnAll()
+		{
+		}
+
+		public int GetRandomWaypointIndex(int waypointIndex)
+		{
+			return 0;
+		}
+
+		public bool IsFirstWaypoint(int waypointIndex)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Unity only calls this when at least one of the two colliders is marked as a trigger and
+		/// at least one side carries a Rigidbody.
+		/// </summary>
+		private void OnTriggerEnter(Collider other)
+		{
+		}
+
+		private void HandleTimedTrigger(Collider other)
+		{
+		}
+
+		private bool IsPositionBlocked(Vector3 position)
+		{
+			return false;
+		}
+
+		private void SpawnObject()
+		{
+		}
+
+		public void ResetGenerator()
+		{
+		}
+
+		public void ClearGenerator()
+		{
+		}
+
+		public void StartGeneratingTimed()
+		{
+		}
+
+		private bool IsTriggerTag(string tag)
+		{
+			return false;
+		}
+
+		public void EnableRuntime()
+		{
+		}
+
+		private bool MatchesTriggerTag(string tag)
+		{
+			return false;
+		}
+
+		public void DisableRuntime()
+		{
+		}
+
+		private bool IsInsideOtherGenerator(Vector3 position)
+		{
+			return false;
+		}
+
+		public void RefreshGenerator()
+		{
+		}
+
+		private Vector3 GetGeneratorPosition()
+		{
+			return Vector3.zero;
+		}
+
+		private void UpdateFocus()
+		{
+		}
+
+		public int GetLoopedWaypointIndex(int waypointIndex)
+		{
+			return 0;
+		}
+
+		private void HandleInstantTrigger(Collider other)
+		{
+		}
+
+		public Vector3 GetRandomWaypointPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		public bool IsValidWaypointIndex(int waypointIndex)
+		{
+			return false;
+		}
+
+		private bool IsNearPlayer(Vector3 position)
+		{
+			return false;
+		}
+
+		private void HandleCustomTrigger(Collider other)
+		{
+		}
+
+		public int GetClampedWaypointIndex(int waypointIndex)
+		{
+			return 0;
+		}
+
+		private void ApplyFocus()
+		{
+		}
+
+		private void FocusOnTaggedObjects()
+		{
+		}
+
+		private void HandleTriggerStay(Collider other)
+		{
+		}
+
+		private bool IsOnSpawnTag(Vector3 position)
+		{
+			return false;
+		}
+
+		private Vector3 GetFormationPositionZ()
+		{
+			return Vector3.zero;
+		}
+
+		private void FocusOnObjectList()
+		{
+		}
+
+		private Vector3 GetRaycastPosition()
+		{
+			return Vector3.zero;
+		}
+
+		private bool IsOverlappingSpawn(Vector3 position)
+		{
+			return false;
+		}
+
+		private bool IsFocusTag(string tag)
+		{
+			return false;
+		}
+
+		private void ScheduleNextSpawn()
+		{
+		}
+
+		public void CancelGeneration()
+		{
+		}
+
+		public bool HasNextWaypoint(int waypointIndex)
+		{
+			return false;
+		}
+
+		private void BeginGeneration()
+		{
+		}
+
+		public Vector3 GetLoopedWaypointPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		public Vector3 GetFollowingWaypointPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		private Vector3 GetCustomHeightPosition()
+		{
+			return Vector3.zero;
+		}
+
+		public void ManualGeneration()
+		{
+		}
+
+		private Vector3 GetRandomHeightPosition()
+		{
+			return Vector3.zero;
+		}
+
+		private bool IsTooCloseToSpawned(Vector3 position)
+		{
+			return false;
+		}
+
+		private bool IsPositionFree(Vector3 position)
+		{
+			return false;
+		}
+
+		public void StartGeneratingTriggerInstant()
+		{
+		}
+
+		public void StartGeneratingTriggerTimed()
+		{
+		}
+
+		public void StartGeneratingInstant()
+		{
+		}
+
+		private void StartGenerating()
+		{
+		}
+
+		private bool IsWithinOtherGeneratorProximity(Vector3 position)
+		{
+			return false;
+		}
+
+		public void ResetAndRegenerate()
+		{
+		}
+
+		private bool IsWithinActiveGenerator(Vector3 position)
+		{
+			return false;
+		}
+
+		public void GenerateNext()
+		{
+		}
+
+		public Transform GetShuffledWaypoint(int index)
+		{
+			return null;
+		}
+
+		public void ResetCounters()
+		{
+		}
+
+		public int GetWrappedNextIndex(int waypointIndex)
+		{
+			return 0;
+		}
+
+		public Vector3 GetWrappedNextPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		public int GetWrappedPreviousIndex(int waypointIndex)
+		{
+			return 0;
+		}
+
+		private void StartWithoutProximity()
+		{
+		}
+
+		private void StartUnfocused()
+		{
+		}
+
+		public Transform GetTaggedRouteWaypoint(int index)
+		{
+			return null;
+		}
+
+		private void DestroySpawnedObjects()
+		{
+		}
+
+		private void CountDestroyedSpawns()
+		{
+		}
+
+		private bool FindSpawnSurface(string tag)
+		{
+			return false;
+		}
+
+		private bool IsWithinProximity(Vector3 position)
+		{
+			return false;
+		}
+
+		public Transform GetActiveWaypoint(int index)
+		{
+			return null;
+		}
+
+		private Vector3 GetElevatedPosition()
+		{
+			return Vector3.zero;
+		}
+
+		private void StopScheduledSpawns()
+		{
+		}
+
+		public bool HasPreviousWaypoint(int waypointIndex)
+		{
+			return false;
+		}
+
+		private bool IsBelowElevation(Vector3 position)
+		{
+			return false;
+		}
+
+		public Vector3 GetWaypointPositionByID(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		private void HandleTriggerExit(Collider other)
+		{
+		}
+
+		/// <summary>
+		/// Unity calls Start once, before the first Update, and only if the component is enabled at
+		/// that point.
+		/// </summary>
+		private void Start()
+		{
+		}
+
+		public void RestartGenerator()
+		{
+		}
+
+		public Transform GetWaypointByID(int index)
+		{
+			return null;
+		}
+
+		private bool IsAwayFromObstacles(Vector3 position)
+		{
+			return false;
+		}
+
+		private void UpdateWaves()
+		{
+		}
+
+		public Vector3 GetCurrentWaypointPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		private void FocusSpawnedObject()
+		{
+		}
+
+		private Vector3 GetWaypointSpawnPosition()
+		{
+			return Vector3.zero;
+		}
+
+		private bool IsOnGround(Vector3 position)
+		{
+			return false;
+		}
+
+		private void SpawnInFormation()
+		{
+		}
+
+		private Vector3 GetSpawnerHeightPosition()
+		{
+			return Vector3.zero;
+		}
+
+		private Vector3 GetRandomOffset()
+		{
+			return Vector3.zero;
+		}
+
+		public bool DoesRouteEnd(int waypointIndex)
+		{
+			return false;
+		}
+
+		private void ResetWaypoints()
+		{
+		}
+
+		private void DisableProximity()
+		{
+		}
+
+		public Vector3 GetWaypointPosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		public int GetNextWaypointIndex(int waypointIndex)
+		{
+			return 0;
+		}
+
+		private bool IsSpawnOnTag(string tag)
+		{
+			return false;
+		}
+
+		public Vector3 GetNextRoutePosition(int waypointIndex)
+		{
+			return Vector3.zero;
+		}
+
+		private void ContinueGeneration()
+		{
+		}
+
+		private void AssignRoute()
+		{
+		}
+
+		public bool IsRouteComplete(int waypointIndex)
+		{
+			return false;
+		}
+
+		public void ForceSpawn()
+		{
+		}
+
+		private void PlaceSpawnedObject()
+		{
+		}
+
+		private void TryBeginGeneration()
+		{
+		}
+
+		private void RunGeneration()
+		{
+		}
+
+		public Transform GetWaypointAt(int index)
+		{
+			return null;
+		}
+
+		private bool IsClearOfOthers(Vector3 position)
+		{
+			return false;
+		}
+
+		private void HandleTriggerEntered(Collider other)
+		{
+		}
+
+		public Transform GetNamedRouteWaypoint(int index)
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Prefabs or scene objects that serve as spawn sources; an empty array leaves nothing to
+		/// pick from.
+		/// </summary>
+		[Header("---------- SPAWN SETTINGS ----------")]
+		public GameObject[] objectsToSpawn;
+
+		private GameObject spawnedObject;
+
+		public float spawnRadius;
+
+		public int totalToSpawn;
+
+		public PopulationGenerator.AreaType areaType;
+
+		/// <summary>
+		/// Decides whether spawned objects are placed under this generator's transform or left at
+		/// the scene root.
+		/// </summary>
+		[Header("Place objects under this Parent?")]
+		public bool useSpawnerParent;
+
+		[Header("Spawn Forever? (Overrides total to spawn)")]
+		public bool spawnForever;
+
+		/// <summary>
+		/// Parent transform whose children act as the route points when areaType is
+		/// SpawnAtWaypoints.
+		/// </summary>
+		[Header("---------- WAYPOINT ROUTE ----------")]
+		public Transform waypointGroup;
+
+		[Header("Waypoint Path Type")]
+		public PopulationGenerator.RouteType routeType;
+
+		[Header("---------- RUNTIME SETTINGS ----------")]
+		public bool runtimeEnabled;
+
+		public PopulationGenerator.RuntimeMethod runtimeMethod;
+
+		/// <summary>
+		/// The Range attribute only clamps the inspector slider; values set from code are not
+		/// limited to 0 to 999.
+		/// </summary>
+		[Range(0f, 999f)]
+		[Header("---------- IF USING TIMED SPAWNING ----------")]
+		[Header("Seconds to wait before next spawn?")]
+		public float spawnWaitTime;
+
+		[Header("---------- OBJECT HEIGHT POSITION ----------")]
+		public PopulationGenerator.HeightMode yPosition;
+
+		[Header("If using Custom Height")]
+		public float customHeight;
+
+		/// <summary>
+		/// Runtime state only; private and unserialized, so it starts at zero on each play session.
+		/// </summary>
+		private int currentWave;
+
+		[Header("---------- WAVE MANAGEMENT (only if Timed) ----------")]
+		public bool manageWaves;
+
+		public int maxConcurrentNPC;
+
+		[Header("---------- FORMATIONS ----------")]
+		public PopulationGenerator.FormationType formationType;
+
+		[Header("---------- PROXIMITY CHECK ----------")]
+		public bool proximityEnabled;
+
+		/// <summary>
+		/// The Range attribute only limits inspector editing to 0 to 60; assignments from scripts
+		/// are not clamped.
+		/// </summary>
+		[Range(0f, 60f)]
+		public float proximityDistance;
+
+		[Range(0f, 100f)]
+		private GameObject[] spawnedObjects;
+
+		/// <summary>
+		/// Runtime state only; private and unserialized, so it is empty on each play session until
+		/// filled.
+		/// </summary>
+		private bool[] spawnSlotsUsed;
+
+		/// <summary>
+		/// Public so other scripts can read and update the count, while HideInInspector keeps it
+		/// off the component panel; it is still serialized.
+		/// </summary>
+		[HideInInspector]
+		public int spawnsDestroyed;
+
+		[Header("---------- PROBABILITY SETTINGS (runtime only) ----------")]
+		public bool useProbability;
+
+		[Header("% Chance to Activate")]
+		public int chance;
+
+		/// <summary>
+		/// Used together with spawnOnTags and elevationLevel for placement checks against
+		/// surrounding geometry.
+		/// </summary>
+		[Header("---------- OBSTACLE AWARENESS PLACEMENTS ----------")]
+		public bool awarenessEnabled;
+
+		public string[] spawnOnTags;
+
+		/// <summary>
+		/// The inspector keeps this between 2 and 100, but only the inspector enforces that range.
+		/// </summary>
+		[Range(2f, 100f)]
+		public float elevationLevel;
+
+		/// <summary>
+		/// Tags a collider must carry to set off the trigger-based runtime methods.
+		/// </summary>
+		[Header("---------- TRIGGERS (if using Triggers) ----------")]
+		public string[] triggerTags;
+
+		[Header("---------- AUTO-FOCUS SETTINGS ----------")]
+		public PopulationGenerator.FocusType focusType;
+
+		/// <summary>
+		/// Tag looked for when focusType is FocusOnTags.
+		/// </summary>
+		public string focusTag;
+
+		/// <summary>
+		/// Objects used when focusType is FocusOnObjects.
+		/// </summary>
+		public GameObject[] focusObjects;
+
+		[Header("EDITOR SETTINGS")]
+		public Color radialColor;
+
+		/// <summary>
+		/// Public and serialized, so a value left here in the editor is saved with the scene.
+		/// </summary>
+		[Header("RUNTIME DEBUG USE")]
+		public int totalSpawned;
+
+		/// <summary>
+		/// Runtime state only; private and unserialized, so it starts at zero on each play session.
+		/// </summary>
+		private int spawnIndex;
+
+		/// <summary>
+		/// Unity serializes enum fields by their integer value, so inserting or reordering members
+		/// here silently changes the option saved in existing scenes and prefabs; add new members
+		/// at the end.
+		/// </summary>
+		public enum AreaType
+		{
+			SpawnAtGenerator,
+			SpawnAtWaypoints
+		}
+
+		/// <summary>
+		/// Stored the same way as the other enums, by integer value, so keep the existing member
+		/// order.
+		/// </summary>
+		public enum RouteType
+		{
+			GoThruRouteLoop,
+			GoThruRouteOnce,
+			GoRandomWaypoint
+		}
+
+		/// <summary>
+		/// Saved scenes hold this choice as an integer, so append new methods after Custom rather
+		/// than between existing ones.
+		/// </summary>
+		public enum RuntimeMethod
+		{
+			Instant,
+			Timed,
+			TriggerInstant,
+			TriggerTimed,
+			Custom
+		}
+
+		/// <summary>
+		/// Serialized by integer value; appending keeps previously saved height choices pointing at
+		/// the same mode.
+		/// </summary>
+		public enum HeightMode
+		{
+			UseRaycastHeight,
+			UseSpawnerHeight,
+			UseRandomHeight,
+			UseCustomHeight
+		}
+
+		/// <summary>
+		/// Serialized by integer value; reordering would swap the saved formation of existing
+		/// generators.
+		/// </summary>
+		public enum FormationType
+		{
+			Random,
+			SpawnOnX,
+			SpawnOnZ
+		}
+
+		/// <summary>
+		/// Serialized by integer value; keep DoNotFocus first so generators added before focusing
+		/// existed still read as unfocused.
+		/// </summary>
+		public enum FocusType
+		{
+			DoNotFocus,
+			FocusOnTags,
+			FocusOnObjects
+		}
+	}
+}
