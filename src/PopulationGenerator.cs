@@ -20,6 +20,8 @@ namespace PopulationEngine
 
 		private void InitializeSpawnPool()
 		{
+			spawnedObjects = new GameObject[totalToSpawn];
+			spawnSlotsUsed = new bool[totalToSpawn];
 		}
 
 		private void ClearSpawnedObjects()
@@ -51,12 +53,17 @@ namespace PopulationEngine
 
 		private Vector3 GetSpawnPosition()
 		{
-			return Vector3.zero;
+			return formationType switch
+			{
+				FormationType.SpawnOnX => GetFormationPositionX(),
+				FormationType.SpawnOnZ => GetFormationPositionZ(),
+				_ => GetRandomPointInRadius()
+			};
 		}
 
 		private Vector3 GetRandomPointInRadius()
 		{
-			return Vector3.zero;
+			return GetGeneratorPosition() + GetRandomOffset();
 		}
 
 		public bool IsLastWaypoint(int waypointIndex)
@@ -84,6 +91,10 @@ namespace PopulationEngine
 
 		private void SpawnAll()
 		{
+			for (int tries = 0; tries < totalToSpawn * 10 && System.Array.IndexOf(spawnSlotsUsed, false) >= 0; tries++)
+			{
+				SpawnObject();
+			}
 		}
 
 		public int GetRandomWaypointIndex(int waypointIndex)
@@ -110,11 +121,27 @@ namespace PopulationEngine
 
 		private bool IsPositionBlocked(Vector3 position)
 		{
-			return false;
+			return IsOverlappingSpawn(position);
 		}
 
 		private void SpawnObject()
 		{
+			int slot = System.Array.IndexOf(spawnSlotsUsed, false);
+			if (slot < 0 || objectsToSpawn.Length == 0 || (!spawnForever && totalSpawned >= totalToSpawn))
+			{
+				return;
+			}
+			Vector3 position = GetSpawnPosition();
+			if (!IsPositionFree(position))
+			{
+				return;
+			}
+			spawnedObject = Instantiate(objectsToSpawn[Random.Range(0, objectsToSpawn.Length)], position, Quaternion.identity, useSpawnerParent ? transform : null);
+			spawnedObjects[slot] = spawnedObject;
+			spawnSlotsUsed[slot] = true;
+			totalSpawned++;
+			PlaceSpawnedObject();
+			spawnIndex++;
 		}
 
 		public void ResetGenerator()
@@ -158,7 +185,7 @@ namespace PopulationEngine
 
 		private Vector3 GetGeneratorPosition()
 		{
-			return Vector3.zero;
+			return areaType == AreaType.SpawnAtWaypoints ? GetWaypointSpawnPosition() : transform.position;
 		}
 
 		private void UpdateFocus()
@@ -186,7 +213,8 @@ namespace PopulationEngine
 
 		private bool IsNearPlayer(Vector3 position)
 		{
-			return false;
+			GameObject player = GameObject.FindWithTag("Player");
+			return player != null && Vector3.Distance(player.transform.position, position) <= proximityDistance;
 		}
 
 		private void HandleCustomTrigger(Collider other)
@@ -226,12 +254,16 @@ namespace PopulationEngine
 
 		private Vector3 GetRaycastPosition()
 		{
-			return Vector3.zero;
+			if (Physics.Raycast(GetElevatedPosition(), Vector3.down, out RaycastHit hit, elevationLevel * 2f))
+			{
+				return hit.point;
+			}
+			return GetSpawnerHeightPosition();
 		}
 
 		private bool IsOverlappingSpawn(Vector3 position)
 		{
-			return false;
+			return IsTooCloseToSpawned(position);
 		}
 
 		private bool IsFocusTag(string tag)
@@ -254,6 +286,14 @@ namespace PopulationEngine
 
 		private void BeginGeneration()
 		{
+			if (runtimeMethod == RuntimeMethod.Instant)
+			{
+				StartGeneratingInstant();
+			}
+			else if (runtimeMethod == RuntimeMethod.Timed)
+			{
+				StartGeneratingTimed();
+			}
 		}
 
 		public Vector3 GetLoopedWaypointPosition(int waypointIndex)
@@ -268,7 +308,7 @@ namespace PopulationEngine
 
 		private Vector3 GetCustomHeightPosition()
 		{
-			return Vector3.zero;
+			return spawnedObject.transform.position + Vector3.up * (customHeight - spawnedObject.transform.position.y);
 		}
 
 		public void ManualGeneration()
@@ -277,17 +317,24 @@ namespace PopulationEngine
 
 		private Vector3 GetRandomHeightPosition()
 		{
-			return Vector3.zero;
+			return spawnedObject.transform.position + Vector3.up * (Random.Range(transform.position.y, customHeight) - spawnedObject.transform.position.y);
 		}
 
 		private bool IsTooCloseToSpawned(Vector3 position)
 		{
+			foreach (GameObject spawned in spawnedObjects)
+			{
+				if (spawned != null && Vector3.Distance(new Vector3(spawned.transform.position.x, position.y, spawned.transform.position.z), position) < 1f)
+				{
+					return true;
+				}
+			}
 			return false;
 		}
 
 		private bool IsPositionFree(Vector3 position)
 		{
-			return false;
+			return !IsPositionBlocked(position) && (yPosition != HeightMode.UseRaycastHeight || IsOnGround(position)) && (!awarenessEnabled || IsAwayFromObstacles(position));
 		}
 
 		public void StartGeneratingTriggerInstant()
@@ -300,10 +347,22 @@ namespace PopulationEngine
 
 		public void StartGeneratingInstant()
 		{
+			if (formationType == FormationType.Random)
+			{
+				SpawnAll();
+			}
+			else
+			{
+				SpawnInFormation();
+			}
 		}
 
 		private void StartGenerating()
 		{
+			if (runtimeEnabled)
+			{
+				TryBeginGeneration();
+			}
 		}
 
 		private bool IsWithinOtherGeneratorProximity(Vector3 position)
@@ -350,6 +409,8 @@ namespace PopulationEngine
 
 		private void StartWithoutProximity()
 		{
+			DisableProximity();
+			BeginGeneration();
 		}
 
 		private void StartUnfocused()
@@ -376,7 +437,7 @@ namespace PopulationEngine
 
 		private bool IsWithinProximity(Vector3 position)
 		{
-			return false;
+			return !proximityEnabled || IsNearPlayer(position);
 		}
 
 		public Transform GetActiveWaypoint(int index)
@@ -386,7 +447,7 @@ namespace PopulationEngine
 
 		private Vector3 GetElevatedPosition()
 		{
-			return Vector3.zero;
+			return spawnedObject.transform.position + Vector3.up * elevationLevel;
 		}
 
 		private void StopScheduledSpawns()
@@ -418,6 +479,8 @@ namespace PopulationEngine
 		/// </summary>
 		private void Start()
 		{
+			InitializeSpawnPool();
+			StartGenerating();
 		}
 
 		public void RestartGenerator()
@@ -454,21 +517,24 @@ namespace PopulationEngine
 
 		private bool IsOnGround(Vector3 position)
 		{
-			return false;
+			return Physics.Raycast(position + Vector3.up * elevationLevel, Vector3.down, out _, elevationLevel * 2f);
 		}
 
 		private void SpawnInFormation()
 		{
+			ResetWaypoints();
+			SpawnAll();
 		}
 
 		private Vector3 GetSpawnerHeightPosition()
 		{
-			return Vector3.zero;
+			return spawnedObject.transform.position + Vector3.up * (transform.position.y - spawnedObject.transform.position.y);
 		}
 
 		private Vector3 GetRandomOffset()
 		{
-			return Vector3.zero;
+			Vector2 point = Random.insideUnitCircle;
+			return new Vector3(point.x, 0f, point.y) * spawnRadius;
 		}
 
 		public bool DoesRouteEnd(int waypointIndex)
@@ -478,10 +544,12 @@ namespace PopulationEngine
 
 		private void ResetWaypoints()
 		{
+			spawnIndex = 0;
 		}
 
 		private void DisableProximity()
 		{
+			CancelInvoke(nameof(ContinueGeneration));
 		}
 
 		public Vector3 GetWaypointPosition(int waypointIndex)
@@ -506,6 +574,14 @@ namespace PopulationEngine
 
 		private void ContinueGeneration()
 		{
+			if (IsWithinProximity(transform.position))
+			{
+				StartWithoutProximity();
+			}
+			else
+			{
+				Invoke(nameof(ContinueGeneration), 1f);
+			}
 		}
 
 		private void AssignRoute()
@@ -523,10 +599,23 @@ namespace PopulationEngine
 
 		private void PlaceSpawnedObject()
 		{
+			spawnedObject.transform.position = yPosition switch
+			{
+				HeightMode.UseRaycastHeight => GetRaycastPosition(),
+				HeightMode.UseSpawnerHeight => GetSpawnerHeightPosition(),
+				HeightMode.UseRandomHeight => GetRandomHeightPosition(),
+				_ => GetCustomHeightPosition()
+			};
+			AssignRoute();
+			FocusSpawnedObject();
 		}
 
 		private void TryBeginGeneration()
 		{
+			if (!useProbability || Random.Range(0, 100) < chance)
+			{
+				ContinueGeneration();
+			}
 		}
 
 		private void RunGeneration()

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace PopulationEngine
+{
+	public class PopulationBase : MonoBehaviour
+	{
+	}
+}
