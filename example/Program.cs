@@ -1,4 +1,4 @@
-// The host's part: a level as Unity would load it, a few seconds of frames, then what the scripts did.
+// Plays Unity's part: a level, five seconds of frames, then what the scripts did.
 using System;
 using PopulationEngine;
 using UnityEngine;
@@ -10,8 +10,7 @@ WaypointVisualizer route = new GameObject("Route").AddComponent<WaypointVisualiz
 route.waypointSize = 4f;
 route.showRouteInEditor = route.Draw_As_Loop = true;
 route.AddSurroundWaypoints();
-GameObject npc = new GameObject("NPC");
-npc.AddComponent<NPCEvents>();
+NPCEvents npc = new GameObject("NPC").AddComponent<NPCEvents>();
 GameObject player = new GameObject("Player") { tag = "Player" };
 player.AddComponent<Collider>();
 player.transform.position = new Vector3(0f, 0f, -10f);
@@ -19,10 +18,9 @@ PopulationGenerator generator = new GameObject("Generator").AddComponent<Populat
 Collider zone = generator.gameObject.AddComponent<Collider>();
 zone.isTrigger = true;
 zone.size = new Vector3(6f, 2f, 6f);
-generator.objectsToSpawn = new[] { npc };
+generator.objectsToSpawn = new[] { npc.gameObject };
 generator.totalToSpawn = 3;
-generator.spawnRadius = 3f;
-generator.elevationLevel = 5f;
+generator.spawnRadius = generator.elevationLevel = 3f;
 generator.useSpawnerParent = generator.runtimeEnabled = true;
 generator.runtimeMethod = PopulationGenerator.RuntimeMethod.TriggerInstant;
 generator.triggerTags = new[] { "Player" };

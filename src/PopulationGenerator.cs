@@ -26,6 +26,8 @@ namespace PopulationEngine
 
 		private void ClearSpawnedObjects()
 		{
+			DestroySpawnedObjects();
+			InitializeSpawnPool();
 		}
 
 		public Vector3 GetNextWaypointPosition(int waypointIndex)
@@ -45,10 +47,13 @@ namespace PopulationEngine
 
 		public void StopGenerating()
 		{
+			PauseGenerating();
+			DisableProximity();
 		}
 
 		public void PauseGenerating()
 		{
+			StopScheduledSpawns();
 		}
 
 		private Vector3 GetSpawnPosition()
@@ -78,6 +83,11 @@ namespace PopulationEngine
 
 		private void SpawnWave()
 		{
+			for (int i = 0; i < maxConcurrentNPC; i++)
+			{
+				SpawnObject();
+			}
+			currentWave++;
 		}
 
 		private Vector3 GetFormationPositionX()
@@ -87,6 +97,7 @@ namespace PopulationEngine
 
 		public void ResumeGenerating()
 		{
+			ContinueGeneration();
 		}
 
 		private void SpawnAll()
@@ -113,10 +124,22 @@ namespace PopulationEngine
 		/// </summary>
 		private void OnTriggerEnter(Collider other)
 		{
+			HandleTriggerEntered(other);
+		}
+
+		private void OnTriggerStay(Collider other)
+		{
+			HandleTriggerStay(other);
+		}
+
+		private void OnTriggerExit(Collider other)
+		{
+			HandleTriggerExit(other);
 		}
 
 		private void HandleTimedTrigger(Collider other)
 		{
+			StartGeneratingTriggerTimed();
 		}
 
 		private bool IsPositionBlocked(Vector3 position)
@@ -146,32 +169,41 @@ namespace PopulationEngine
 
 		public void ResetGenerator()
 		{
+			CancelGeneration();
+			ResetCounters();
 		}
 
 		public void ClearGenerator()
 		{
+			ClearSpawnedObjects();
+			ResetCounters();
 		}
 
 		public void StartGeneratingTimed()
 		{
+			ScheduleNextSpawn();
 		}
 
 		private bool IsTriggerTag(string tag)
 		{
-			return false;
+			return System.Array.IndexOf(triggerTags, tag) >= 0;
 		}
 
 		public void EnableRuntime()
 		{
+			runtimeEnabled = true;
+			StartGenerating();
 		}
 
 		private bool MatchesTriggerTag(string tag)
 		{
-			return false;
+			return runtimeEnabled && IsTriggerTag(tag);
 		}
 
 		public void DisableRuntime()
 		{
+			runtimeEnabled = false;
+			StopGenerating();
 		}
 
 		private bool IsInsideOtherGenerator(Vector3 position)
@@ -181,6 +213,8 @@ namespace PopulationEngine
 
 		public void RefreshGenerator()
 		{
+			CountDestroyedSpawns();
+			UpdateFocus();
 		}
 
 		private Vector3 GetGeneratorPosition()
@@ -199,6 +233,7 @@ namespace PopulationEngine
 
 		private void HandleInstantTrigger(Collider other)
 		{
+			StartGeneratingTriggerInstant();
 		}
 
 		public Vector3 GetRandomWaypointPosition(int waypointIndex)
@@ -219,6 +254,7 @@ namespace PopulationEngine
 
 		private void HandleCustomTrigger(Collider other)
 		{
+			ManualGeneration();
 		}
 
 		public int GetClampedWaypointIndex(int waypointIndex)
@@ -236,6 +272,10 @@ namespace PopulationEngine
 
 		private void HandleTriggerStay(Collider other)
 		{
+			if (runtimeMethod == RuntimeMethod.TriggerTimed && MatchesTriggerTag(other.tag))
+			{
+				ScheduleNextSpawn();
+			}
 		}
 
 		private bool IsOnSpawnTag(Vector3 position)
@@ -273,10 +313,16 @@ namespace PopulationEngine
 
 		private void ScheduleNextSpawn()
 		{
+			if (!IsInvoking(nameof(RunGeneration)))
+			{
+				Invoke(nameof(RunGeneration), spawnWaitTime);
+			}
 		}
 
 		public void CancelGeneration()
 		{
+			StopGenerating();
+			ClearSpawnedObjects();
 		}
 
 		public bool HasNextWaypoint(int waypointIndex)
@@ -313,6 +359,7 @@ namespace PopulationEngine
 
 		public void ManualGeneration()
 		{
+			GenerateNext();
 		}
 
 		private Vector3 GetRandomHeightPosition()
@@ -339,10 +386,14 @@ namespace PopulationEngine
 
 		public void StartGeneratingTriggerInstant()
 		{
+			DisableProximity();
+			StartGeneratingInstant();
 		}
 
 		public void StartGeneratingTriggerTimed()
 		{
+			DisableProximity();
+			StartGeneratingTimed();
 		}
 
 		public void StartGeneratingInstant()
@@ -372,6 +423,8 @@ namespace PopulationEngine
 
 		public void ResetAndRegenerate()
 		{
+			ResetGenerator();
+			BeginGeneration();
 		}
 
 		private bool IsWithinActiveGenerator(Vector3 position)
@@ -381,6 +434,8 @@ namespace PopulationEngine
 
 		public void GenerateNext()
 		{
+			CountDestroyedSpawns();
+			SpawnObject();
 		}
 
 		public Transform GetShuffledWaypoint(int index)
@@ -390,6 +445,10 @@ namespace PopulationEngine
 
 		public void ResetCounters()
 		{
+			totalSpawned = 0;
+			spawnsDestroyed = 0;
+			currentWave = 0;
+			ResetWaypoints();
 		}
 
 		public int GetWrappedNextIndex(int waypointIndex)
@@ -424,10 +483,25 @@ namespace PopulationEngine
 
 		private void DestroySpawnedObjects()
 		{
+			foreach (GameObject spawned in spawnedObjects)
+			{
+				if (spawned != null)
+				{
+					Destroy(spawned);
+				}
+			}
 		}
 
 		private void CountDestroyedSpawns()
 		{
+			for (int i = 0; i < spawnedObjects.Length; i++)
+			{
+				if (spawnSlotsUsed[i] && spawnedObjects[i] == null)
+				{
+					spawnSlotsUsed[i] = false;
+					spawnsDestroyed++;
+				}
+			}
 		}
 
 		private bool FindSpawnSurface(string tag)
@@ -452,6 +526,7 @@ namespace PopulationEngine
 
 		private void StopScheduledSpawns()
 		{
+			CancelInvoke(nameof(RunGeneration));
 		}
 
 		public bool HasPreviousWaypoint(int waypointIndex)
@@ -471,6 +546,10 @@ namespace PopulationEngine
 
 		private void HandleTriggerExit(Collider other)
 		{
+			if (runtimeMethod == RuntimeMethod.TriggerTimed && MatchesTriggerTag(other.tag))
+			{
+				PauseGenerating();
+			}
 		}
 
 		/// <summary>
@@ -485,6 +564,8 @@ namespace PopulationEngine
 
 		public void RestartGenerator()
 		{
+			ResetGenerator();
+			StartGenerating();
 		}
 
 		public Transform GetWaypointByID(int index)
@@ -499,6 +580,11 @@ namespace PopulationEngine
 
 		private void UpdateWaves()
 		{
+			CountDestroyedSpawns();
+			if (System.Array.IndexOf(spawnSlotsUsed, true) < 0)
+			{
+				SpawnWave();
+			}
 		}
 
 		public Vector3 GetCurrentWaypointPosition(int waypointIndex)
@@ -595,6 +681,7 @@ namespace PopulationEngine
 
 		public void ForceSpawn()
 		{
+			GenerateNext();
 		}
 
 		private void PlaceSpawnedObject()
@@ -620,6 +707,18 @@ namespace PopulationEngine
 
 		private void RunGeneration()
 		{
+			if (manageWaves)
+			{
+				UpdateWaves();
+			}
+			else
+			{
+				GenerateNext();
+			}
+			if (spawnForever || totalSpawned < totalToSpawn)
+			{
+				ScheduleNextSpawn();
+			}
 		}
 
 		public Transform GetWaypointAt(int index)
@@ -634,6 +733,26 @@ namespace PopulationEngine
 
 		private void HandleTriggerEntered(Collider other)
 		{
+			if (IsFocusTag(other.tag))
+			{
+				UpdateFocus();
+			}
+			if (!MatchesTriggerTag(other.tag))
+			{
+				return;
+			}
+			if (runtimeMethod == RuntimeMethod.TriggerInstant)
+			{
+				HandleInstantTrigger(other);
+			}
+			else if (runtimeMethod == RuntimeMethod.TriggerTimed)
+			{
+				HandleTimedTrigger(other);
+			}
+			else if (runtimeMethod == RuntimeMethod.Custom)
+			{
+				HandleCustomTrigger(other);
+			}
 		}
 
 		public Transform GetNamedRouteWaypoint(int index)

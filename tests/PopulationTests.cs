@@ -11,34 +11,110 @@ public class PopulationTests
 
 	private static PopulationGenerator Generator(PopulationGenerator.RuntimeMethod method, int total = 3)
 	{
-		new GameObject("Ground") { tag = "Ground" }.AddComponent<Collider>().size = new Vector3(40f, 1f, 40f);
+		new GameObject("Ground") { tag = "Ground" }.AddComponent<Collider>().size = new Vector3(120f, 1f, 120f);
 		GameObject npc = new GameObject("NPC");
 		npc.AddComponent<NPCEvents>();
 		PopulationGenerator generator = new GameObject("Generator").AddComponent<PopulationGenerator>();
 		generator.objectsToSpawn = new[] { npc };
 		generator.totalToSpawn = total;
-		generator.spawnRadius = 5f;
+		generator.spawnRadius = 50f;
 		generator.elevationLevel = 5f;
-		generator.runtimeEnabled = true;
+		generator.spawnWaitTime = 1f;
+		generator.useSpawnerParent = generator.runtimeEnabled = true;
 		generator.runtimeMethod = method;
 		return generator;
 	}
 
+	private static void Run(int frames, float deltaTime = 1f)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			Engine.Step(deltaTime);
+		}
+	}
+
 	[Fact]
-	public void InstantSpawnsAllOnTheGroundWithinTheRadiusOnTheFirstFrame()
+	public void InstantSpawnsAllOnTheGroundWithinTheRadiusAndResetDestroysThem()
 	{
 		PopulationGenerator generator = Generator(PopulationGenerator.RuntimeMethod.Instant);
-		generator.useSpawnerParent = true;
-		PopulationGenerator off = Generator(PopulationGenerator.RuntimeMethod.Instant);
-		off.runtimeEnabled = false;
-		Engine.Step(0.1f);
-		Assert.Equal(3, generator.transform.childCount);
-		for (int i = 0; i < 3; i++)
+		Generator(PopulationGenerator.RuntimeMethod.Instant).runtimeEnabled = false;
+		Run(1);
+		Transform copy = generator.transform.GetChild(2);
+		Assert.Equal(0.5f, copy.position.y);
+		Assert.InRange(Vector3.Distance(copy.position, new Vector3(0f, 0.5f, 0f)), 0f, 50f);
+		Assert.Equal(5, Object.FindObjectsOfType<NPCEvents>().Length);
+		generator.ResetGenerator();
+		Assert.True(copy == null);
+		Assert.Equal(0, generator.totalSpawned);
+	}
+
+	[Fact]
+	public void TimedSpawnsOnePerIntervalUntilTheTotalAndPauseHoldsIt()
+	{
+		PopulationGenerator generator = Generator(PopulationGenerator.RuntimeMethod.Timed, 2);
+		Run(2);
+		Assert.Equal(1, generator.totalSpawned);
+		generator.PauseGenerating();
+		Run(2);
+		Assert.Equal(1, generator.totalSpawned);
+		generator.ResumeGenerating();
+		Run(4);
+		Assert.Equal(2, generator.totalSpawned);
+	}
+
+	[Fact]
+	public void SpawnForeverRefillsDestroyedSlotsAndAWaveComesWhenTheLastIsGone()
+	{
+		PopulationGenerator forever = Generator(PopulationGenerator.RuntimeMethod.Timed, 2);
+		PopulationGenerator waves = Generator(PopulationGenerator.RuntimeMethod.Timed, 4);
+		forever.spawnForever = waves.manageWaves = true;
+		waves.maxConcurrentNPC = 2;
+		Run(3);
+		Object.Destroy(forever.transform.GetChild(0).gameObject);
+		Object.Destroy(waves.transform.GetChild(0).gameObject);
+		Run(2);
+		Assert.Equal(3, forever.totalSpawned);
+		Assert.Equal(2, waves.totalSpawned);
+		Object.Destroy(waves.transform.GetChild(1).gameObject);
+		Run(1);
+		Assert.Equal(4, waves.totalSpawned);
+	}
+
+	[Fact]
+	public void TaggedColliderEnteringStartsATriggerGeneratorAndLeavingPausesATimedOne()
+	{
+		PopulationGenerator instant = Generator(PopulationGenerator.RuntimeMethod.TriggerInstant);
+		PopulationGenerator timed = Generator(PopulationGenerator.RuntimeMethod.TriggerTimed);
+		foreach (PopulationGenerator generator in new[] { instant, timed })
 		{
-			Vector3 position = generator.transform.GetChild(i).position;
-			Assert.Equal(0.5f, position.y);
-			Assert.InRange(Vector3.Distance(position, new Vector3(0f, 0.5f, 0f)), 0f, 5f);
+			generator.triggerTags = new[] { "Player" };
+			generator.gameObject.AddComponent<Collider>().isTrigger = true;
 		}
-		Assert.Equal(0, off.totalSpawned);
+		new GameObject("Stranger").AddComponent<Collider>();
+		Run(1);
+		Assert.Equal(0, instant.totalSpawned);
+		GameObject player = new GameObject("Player") { tag = "Player" };
+		player.AddComponent<Collider>();
+		Run(2);
+		Assert.Equal(3, instant.totalSpawned);
+		player.transform.position = new Vector3(100f, 0f, 0f);
+		Run(3);
+		Assert.Equal(1, timed.totalSpawned);
+	}
+
+	[Fact]
+	public void ChanceZeroNeverStartsAndProximityWaitsForThePlayer()
+	{
+		Generator(PopulationGenerator.RuntimeMethod.Instant).useProbability = true;
+		PopulationGenerator waiting = Generator(PopulationGenerator.RuntimeMethod.Instant);
+		waiting.proximityEnabled = true;
+		waiting.proximityDistance = 10f;
+		GameObject player = new GameObject("Player") { tag = "Player" };
+		player.transform.position = new Vector3(30f, 0f, 0f);
+		Run(3);
+		Assert.Equal(2, Object.FindObjectsOfType<NPCEvents>().Length);
+		player.transform.position = new Vector3(5f, 0f, 0f);
+		Run(1);
+		Assert.Equal(5, Object.FindObjectsOfType<NPCEvents>().Length);
 	}
 }

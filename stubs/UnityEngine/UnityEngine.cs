@@ -27,12 +27,7 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 
-		public Vector3(float x, float y, float z)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-		}
+		public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
 
 		public static Vector3 zero => default;
 		public static Vector3 up => new Vector3(0f, 1f, 0f);
@@ -71,7 +66,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static readonly System.Random random = new System.Random();
+		private static readonly System.Random random = new();
 
 		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
 
@@ -89,13 +84,12 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time { get; internal set; }
-		public static float deltaTime { get; internal set; }
+		public static float time, deltaTime;
 	}
 
 	public static class Gizmos
 	{
-		public static readonly List<string> Drawn = new List<string>();
+		public static readonly List<string> Drawn = new();
 		public static Color color;
 
 		public static void DrawWireSphere(Vector3 center, float radius) => Drawn.Add(FormattableString.Invariant($"wire sphere {center} {radius}"));
@@ -139,7 +133,7 @@ namespace UnityEngine
 	public class GameObject : Object
 	{
 		public string tag = "Untagged";
-		internal readonly List<Component> components = new List<Component>();
+		internal readonly List<Component> components = new();
 
 		public GameObject(string name = "GameObject")
 		{
@@ -152,9 +146,8 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component, new()
 		{
-			T component = new T { gameObject = this };
-			components.Add(component);
-			return component;
+			components.Add(new T { gameObject = this });
+			return (T)components[^1];
 		}
 
 		public T GetComponent<T>() where T : Component => (T)components.Find(c => c is T);
@@ -175,7 +168,7 @@ namespace UnityEngine
 
 	public class Transform : Component
 	{
-		private readonly List<Transform> children = new List<Transform>();
+		private readonly List<Transform> children = new();
 		public Vector3 position;
 		public Vector3 forward = Vector3.forward;
 
@@ -228,12 +221,11 @@ namespace UnityEngine
 			hitInfo = default;
 			foreach (Collider box in Object.FindObjectsOfType<Collider>())
 			{
-				Vector3 center = box.transform.position;
-				float top = center.y + box.size.y / 2f;
-				if (!box.isTrigger && MathF.Abs(origin.x - center.x) <= box.size.x / 2f && MathF.Abs(origin.z - center.z) <= box.size.z / 2f
-					&& top <= origin.y && origin.y - top <= maxDistance && (hitInfo.collider is null || top > hitInfo.point.y))
+				Vector3 gap = box.transform.position - origin, top = origin + Vector3.up * (gap.y + box.size.y / 2f);
+				if (!box.isTrigger && MathF.Abs(gap.x) <= box.size.x / 2f && MathF.Abs(gap.z) <= box.size.z / 2f
+					&& top.y <= origin.y && origin.y - top.y <= maxDistance && (hitInfo.collider is null || top.y > hitInfo.point.y))
 				{
-					hitInfo = new RaycastHit { point = new Vector3(origin.x, top, origin.z), collider = box };
+					hitInfo = new RaycastHit { point = top, collider = box };
 				}
 			}
 			return hitInfo.collider is not null;
@@ -242,7 +234,7 @@ namespace UnityEngine
 
 	public static class Engine
 	{
-		internal static readonly List<GameObject> objects = new List<GameObject>();
+		internal static readonly List<GameObject> objects = new();
 		internal static readonly List<(MonoBehaviour behaviour, string method, float time)> invokes = new();
 		private static readonly HashSet<MonoBehaviour> started = new();
 		private static HashSet<(Collider, Collider)> touching = new();
