@@ -92,7 +92,7 @@ namespace PopulationEngine
 
 		private Vector3 GetFormationPositionX()
 		{
-			return Vector3.zero;
+			return GetGeneratorPosition() + Vector3.right * (spawnRadius * 2f * (spawnIndex % totalToSpawn) / totalToSpawn - spawnRadius);
 		}
 
 		public void ResumeGenerating()
@@ -208,6 +208,13 @@ namespace PopulationEngine
 
 		private bool IsInsideOtherGenerator(Vector3 position)
 		{
+			foreach (PopulationGenerator generator in FindObjectsOfType<PopulationGenerator>())
+			{
+				if (generator != this && generator.IsWithinActiveGenerator(position))
+				{
+					return true;
+				}
+			}
 			return false;
 		}
 
@@ -228,7 +235,7 @@ namespace PopulationEngine
 
 		public int GetLoopedWaypointIndex(int waypointIndex)
 		{
-			return 0;
+			return (waypointIndex % waypointGroup.childCount + waypointGroup.childCount) % waypointGroup.childCount;
 		}
 
 		private void HandleInstantTrigger(Collider other)
@@ -280,12 +287,12 @@ namespace PopulationEngine
 
 		private bool IsOnSpawnTag(Vector3 position)
 		{
-			return false;
+			return Physics.Raycast(position + Vector3.up * elevationLevel, Vector3.down, out RaycastHit hit, elevationLevel * 2f) && FindSpawnSurface(hit.collider.tag);
 		}
 
 		private Vector3 GetFormationPositionZ()
 		{
-			return Vector3.zero;
+			return GetGeneratorPosition() + Vector3.forward * (spawnRadius * 2f * (spawnIndex % totalToSpawn) / totalToSpawn - spawnRadius);
 		}
 
 		private void FocusOnObjectList()
@@ -418,7 +425,7 @@ namespace PopulationEngine
 
 		private bool IsWithinOtherGeneratorProximity(Vector3 position)
 		{
-			return false;
+			return IsInsideOtherGenerator(position);
 		}
 
 		public void ResetAndRegenerate()
@@ -429,7 +436,7 @@ namespace PopulationEngine
 
 		private bool IsWithinActiveGenerator(Vector3 position)
 		{
-			return false;
+			return runtimeEnabled && Vector3.Distance(transform.position, position) <= spawnRadius;
 		}
 
 		public void GenerateNext()
@@ -506,7 +513,7 @@ namespace PopulationEngine
 
 		private bool FindSpawnSurface(string tag)
 		{
-			return false;
+			return spawnOnTags.Length == 0 || IsSpawnOnTag(tag);
 		}
 
 		private bool IsWithinProximity(Vector3 position)
@@ -536,7 +543,7 @@ namespace PopulationEngine
 
 		private bool IsBelowElevation(Vector3 position)
 		{
-			return false;
+			return position.y < transform.position.y + elevationLevel;
 		}
 
 		public Vector3 GetWaypointPositionByID(int waypointIndex)
@@ -575,7 +582,7 @@ namespace PopulationEngine
 
 		private bool IsAwayFromObstacles(Vector3 position)
 		{
-			return false;
+			return IsOnSpawnTag(position) && IsBelowElevation(position) && IsClearOfOthers(position);
 		}
 
 		private void UpdateWaves()
@@ -598,7 +605,7 @@ namespace PopulationEngine
 
 		private Vector3 GetWaypointSpawnPosition()
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(GetLoopedWaypointIndex(spawnIndex));
 		}
 
 		private bool IsOnGround(Vector3 position)
@@ -640,7 +647,7 @@ namespace PopulationEngine
 
 		public Vector3 GetWaypointPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointAt(waypointIndex).position;
 		}
 
 		public int GetNextWaypointIndex(int waypointIndex)
@@ -650,7 +657,7 @@ namespace PopulationEngine
 
 		private bool IsSpawnOnTag(string tag)
 		{
-			return false;
+			return System.Array.IndexOf(spawnOnTags, tag) >= 0;
 		}
 
 		public Vector3 GetNextRoutePosition(int waypointIndex)
@@ -723,12 +730,12 @@ namespace PopulationEngine
 
 		public Transform GetWaypointAt(int index)
 		{
-			return null;
+			return waypointGroup.GetChild(index);
 		}
 
 		private bool IsClearOfOthers(Vector3 position)
 		{
-			return false;
+			return !IsWithinOtherGeneratorProximity(position);
 		}
 
 		private void HandleTriggerEntered(Collider other)

@@ -117,4 +117,56 @@ public class PopulationTests
 		Run(1);
 		Assert.Equal(5, Object.FindObjectsOfType<NPCEvents>().Length);
 	}
+
+	[Fact]
+	public void FormationWaypointAreaAndHeightModesPlaceTheCopies()
+	{
+		PopulationGenerator row = Generator(PopulationGenerator.RuntimeMethod.Instant);
+		row.formationType = PopulationGenerator.FormationType.SpawnOnX;
+		PopulationGenerator around = Generator(PopulationGenerator.RuntimeMethod.Instant, 2);
+		around.areaType = PopulationGenerator.AreaType.SpawnAtWaypoints;
+		around.spawnRadius = 2f;
+		around.waypointGroup = new GameObject("Route").transform;
+		foreach (float x in new[] { 20f, -20f })
+		{
+			Transform waypoint = new GameObject("Waypoint").transform;
+			waypoint.position = new Vector3(x, 0f, 0f);
+			waypoint.SetParent(around.waypointGroup);
+		}
+		Run(1);
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Equal(0f, row.transform.GetChild(i).position.z);
+			Assert.Equal(-50f + 100f * i / 3f, row.transform.GetChild(i).position.x, 3);
+		}
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.InRange(Vector3.Distance(around.transform.GetChild(i).position, around.waypointGroup.GetChild(i).position), 0f, 2.1f);
+		}
+		foreach (PopulationGenerator.HeightMode mode in new[] { PopulationGenerator.HeightMode.UseSpawnerHeight, PopulationGenerator.HeightMode.UseRandomHeight, PopulationGenerator.HeightMode.UseCustomHeight })
+		{
+			PopulationGenerator generator = Generator(PopulationGenerator.RuntimeMethod.Instant, 1);
+			generator.transform.position = new Vector3(0f, 3f, 0f);
+			generator.yPosition = mode;
+			generator.customHeight = 7f;
+			Run(1);
+			Assert.InRange(generator.transform.GetChild(0).position.y, mode == PopulationGenerator.HeightMode.UseCustomHeight ? 7f : 3f, mode == PopulationGenerator.HeightMode.UseSpawnerHeight ? 3f : 7f);
+		}
+	}
+
+	[Fact]
+	public void AwarenessSpawnsOnlyOverASpawnTagAndOutsideOtherActiveGenerators()
+	{
+		PopulationGenerator aware = Generator(PopulationGenerator.RuntimeMethod.Instant);
+		aware.awarenessEnabled = true;
+		aware.spawnOnTags = new[] { "Grass" };
+		Run(1);
+		Assert.Equal(0, aware.totalSpawned);
+		aware.spawnOnTags = new[] { "Ground" };
+		aware.ResetAndRegenerate();
+		Assert.Equal(3, aware.totalSpawned);
+		Generator(PopulationGenerator.RuntimeMethod.Custom);
+		aware.ResetAndRegenerate();
+		Assert.Equal(0, aware.totalSpawned);
+	}
 }
