@@ -11,6 +11,8 @@ namespace PopulationEngine
 		/// </summary>
 		private void OnDrawGizmos()
 		{
+			Gizmos.color = radialColor;
+			Gizmos.DrawWireSphere(transform.position, spawnRadius);
 		}
 
 		public Transform GetRandomWaypoint(int index)

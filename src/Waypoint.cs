@@ -14,6 +14,8 @@ namespace PopulationEngine
 
         private void OnDrawGizmos()
         {
+            Gizmos.color = color;
+            Gizmos.DrawSphere(transform.position, waypointSize);
         }
 
         public Waypoint() { }

@@ -1,6 +1,7 @@
 using PopulationEngine;
 using UnityEngine;
 using Xunit;
+using static PopulationEngine.PopulationGenerator;
 
 public class PopulationTests
 {
@@ -9,7 +10,7 @@ public class PopulationTests
 		Engine.NewScene();
 	}
 
-	private static PopulationGenerator Generator(PopulationGenerator.RuntimeMethod method, int total = 3)
+	private static PopulationGenerator Generator(int total = 3, RuntimeMethod method = RuntimeMethod.Instant)
 	{
 		new GameObject("Ground") { tag = "Ground" }.AddComponent<Collider>().size = new Vector3(120f, 1f, 120f);
 		GameObject npc = new GameObject("NPC");
@@ -36,8 +37,8 @@ public class PopulationTests
 	[Fact]
 	public void InstantSpawnsAllOnTheGroundWithinTheRadiusAndResetDestroysThem()
 	{
-		PopulationGenerator generator = Generator(PopulationGenerator.RuntimeMethod.Instant);
-		Generator(PopulationGenerator.RuntimeMethod.Instant).runtimeEnabled = false;
+		PopulationGenerator generator = Generator();
+		Generator().runtimeEnabled = false;
 		Run(1);
 		Transform copy = generator.transform.GetChild(2);
 		Assert.Equal(0.5f, copy.position.y);
@@ -51,7 +52,7 @@ public class PopulationTests
 	[Fact]
 	public void TimedSpawnsOnePerIntervalUntilTheTotalAndPauseHoldsIt()
 	{
-		PopulationGenerator generator = Generator(PopulationGenerator.RuntimeMethod.Timed, 2);
+		PopulationGenerator generator = Generator(2, RuntimeMethod.Timed);
 		Run(2);
 		Assert.Equal(1, generator.totalSpawned);
 		generator.PauseGenerating();
@@ -65,8 +66,8 @@ public class PopulationTests
 	[Fact]
 	public void SpawnForeverRefillsDestroyedSlotsAndAWaveComesWhenTheLastIsGone()
 	{
-		PopulationGenerator forever = Generator(PopulationGenerator.RuntimeMethod.Timed, 2);
-		PopulationGenerator waves = Generator(PopulationGenerator.RuntimeMethod.Timed, 4);
+		PopulationGenerator forever = Generator(2, RuntimeMethod.Timed);
+		PopulationGenerator waves = Generator(4, RuntimeMethod.Timed);
 		forever.spawnForever = waves.manageWaves = true;
 		waves.maxConcurrentNPC = 2;
 		Run(3);
@@ -83,8 +84,8 @@ public class PopulationTests
 	[Fact]
 	public void TaggedColliderEnteringStartsATriggerGeneratorAndLeavingPausesATimedOne()
 	{
-		PopulationGenerator instant = Generator(PopulationGenerator.RuntimeMethod.TriggerInstant);
-		PopulationGenerator timed = Generator(PopulationGenerator.RuntimeMethod.TriggerTimed);
+		PopulationGenerator instant = Generator(3, RuntimeMethod.TriggerInstant);
+		PopulationGenerator timed = Generator(3, RuntimeMethod.TriggerTimed);
 		foreach (PopulationGenerator generator in new[] { instant, timed })
 		{
 			generator.triggerTags = new[] { "Player" };
@@ -105,8 +106,8 @@ public class PopulationTests
 	[Fact]
 	public void ChanceZeroNeverStartsAndProximityWaitsForThePlayer()
 	{
-		Generator(PopulationGenerator.RuntimeMethod.Instant).useProbability = true;
-		PopulationGenerator waiting = Generator(PopulationGenerator.RuntimeMethod.Instant);
+		Generator().useProbability = true;
+		PopulationGenerator waiting = Generator();
 		waiting.proximityEnabled = true;
 		waiting.proximityDistance = 10f;
 		GameObject player = new GameObject("Player") { tag = "Player" };
@@ -121,10 +122,10 @@ public class PopulationTests
 	[Fact]
 	public void FormationWaypointAreaAndHeightModesPlaceTheCopies()
 	{
-		PopulationGenerator row = Generator(PopulationGenerator.RuntimeMethod.Instant);
-		row.formationType = PopulationGenerator.FormationType.SpawnOnX;
-		PopulationGenerator around = Generator(PopulationGenerator.RuntimeMethod.Instant, 2);
-		around.areaType = PopulationGenerator.AreaType.SpawnAtWaypoints;
+		PopulationGenerator row = Generator();
+		row.formationType = FormationType.SpawnOnX;
+		PopulationGenerator around = Generator(2);
+		around.areaType = AreaType.SpawnAtWaypoints;
 		around.spawnRadius = 2f;
 		around.waypointGroup = new GameObject("Route").transform;
 		foreach (float x in new[] { 20f, -20f })
@@ -143,21 +144,21 @@ public class PopulationTests
 		{
 			Assert.InRange(Vector3.Distance(around.transform.GetChild(i).position, around.waypointGroup.GetChild(i).position), 0f, 2.1f);
 		}
-		foreach (PopulationGenerator.HeightMode mode in new[] { PopulationGenerator.HeightMode.UseSpawnerHeight, PopulationGenerator.HeightMode.UseRandomHeight, PopulationGenerator.HeightMode.UseCustomHeight })
+		foreach (PopulationGenerator.HeightMode mode in new[] { HeightMode.UseSpawnerHeight, HeightMode.UseRandomHeight, HeightMode.UseCustomHeight })
 		{
-			PopulationGenerator generator = Generator(PopulationGenerator.RuntimeMethod.Instant, 1);
+			PopulationGenerator generator = Generator(1);
 			generator.transform.position = new Vector3(0f, 3f, 0f);
 			generator.yPosition = mode;
 			generator.customHeight = 7f;
 			Run(1);
-			Assert.InRange(generator.transform.GetChild(0).position.y, mode == PopulationGenerator.HeightMode.UseCustomHeight ? 7f : 3f, mode == PopulationGenerator.HeightMode.UseSpawnerHeight ? 3f : 7f);
+			Assert.InRange(generator.transform.GetChild(0).position.y, mode == HeightMode.UseCustomHeight ? 7f : 3f, mode == HeightMode.UseSpawnerHeight ? 3f : 7f);
 		}
 	}
 
 	[Fact]
 	public void AwarenessSpawnsOnlyOverASpawnTagAndOutsideOtherActiveGenerators()
 	{
-		PopulationGenerator aware = Generator(PopulationGenerator.RuntimeMethod.Instant);
+		PopulationGenerator aware = Generator();
 		aware.awarenessEnabled = true;
 		aware.spawnOnTags = new[] { "Grass" };
 		Run(1);
@@ -165,8 +166,28 @@ public class PopulationTests
 		aware.spawnOnTags = new[] { "Ground" };
 		aware.ResetAndRegenerate();
 		Assert.Equal(3, aware.totalSpawned);
-		Generator(PopulationGenerator.RuntimeMethod.Custom);
+		Generator(3, RuntimeMethod.Custom);
 		aware.ResetAndRegenerate();
 		Assert.Equal(0, aware.totalSpawned);
+	}
+
+	[Fact]
+	public void VisualizerBuildsARouteAndTheSceneViewDrawsItWithTheSpawnRadius()
+	{
+		WaypointVisualizer route = new GameObject("Route").AddComponent<WaypointVisualizer>();
+		route.waypointSize = 2f;
+		route.zoomWaypoints = route.showWaypointNodes = route.showRouteInEditor = true;
+		route.AddSurroundWaypoints();
+		new GameObject("Generator").AddComponent<PopulationGenerator>().spawnRadius = 7f;
+		foreach ((bool loop, bool hide, int drawn) in new[] { (true, false, 13), (false, false, 12), (false, true, 5) })
+		{
+			route.Draw_As_Loop = loop;
+			route.hideAllInEditor = hide;
+			Engine.DrawGizmos();
+			Assert.Equal(drawn, Gizmos.Drawn.Count);
+		}
+		Assert.Equal(new[] { "sphere (0.0, 0.0, 2.0) 4", "sphere (2.0, 0.0, 0.0) 4", "sphere (0.0, 0.0, -2.0) 4", "sphere (-2.0, 0.0, 0.0) 4", "wire sphere (0.0, 0.0, 0.0) 7" }, Gizmos.Drawn);
+		route.AddStraightWaypoints();
+		Assert.Equal("(-4.0, 0.0, 2.0)", route.transform.GetChild(4).position.ToString());
 	}
 }
