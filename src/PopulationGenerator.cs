@@ -17,7 +17,7 @@ namespace PopulationEngine
 
 		public Transform GetRandomWaypoint(int index)
 		{
-			return null;
+			return GetWaypointAt(GetRandomWaypointIndex(index));
 		}
 
 		private void InitializeSpawnPool()
@@ -34,17 +34,17 @@ namespace PopulationEngine
 
 		public Vector3 GetNextWaypointPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(GetNextWaypointIndex(waypointIndex));
 		}
 
 		private bool HasObjectWithTag(string tag)
 		{
-			return false;
+			return GameObject.FindWithTag(tag) != null;
 		}
 
 		public int GetPreviousWaypointIndex(int waypointIndex)
 		{
-			return 0;
+			return routeType == RouteType.GoThruRouteLoop ? GetWrappedPreviousIndex(waypointIndex) : GetClampedWaypointIndex(waypointIndex - 1);
 		}
 
 		public void StopGenerating()
@@ -75,12 +75,12 @@ namespace PopulationEngine
 
 		public bool IsLastWaypoint(int waypointIndex)
 		{
-			return false;
+			return waypointIndex == waypointGroup.childCount - 1;
 		}
 
 		public Vector3 GetPreviousWaypointPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(GetPreviousWaypointIndex(waypointIndex));
 		}
 
 		private void SpawnWave()
@@ -112,12 +112,12 @@ namespace PopulationEngine
 
 		public int GetRandomWaypointIndex(int waypointIndex)
 		{
-			return 0;
+			return Random.Range(0, waypointGroup.childCount);
 		}
 
 		public bool IsFirstWaypoint(int waypointIndex)
 		{
-			return false;
+			return waypointIndex == 0;
 		}
 
 		/// <summary>
@@ -233,6 +233,14 @@ namespace PopulationEngine
 
 		private void UpdateFocus()
 		{
+			foreach (GameObject spawned in spawnedObjects)
+			{
+				if (spawned != null)
+				{
+					spawnedObject = spawned;
+					FocusSpawnedObject();
+				}
+			}
 		}
 
 		public int GetLoopedWaypointIndex(int waypointIndex)
@@ -247,12 +255,12 @@ namespace PopulationEngine
 
 		public Vector3 GetRandomWaypointPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(GetRandomWaypointIndex(waypointIndex));
 		}
 
 		public bool IsValidWaypointIndex(int waypointIndex)
 		{
-			return false;
+			return waypointIndex >= 0 && waypointIndex < waypointGroup.childCount;
 		}
 
 		private bool IsNearPlayer(Vector3 position)
@@ -268,15 +276,23 @@ namespace PopulationEngine
 
 		public int GetClampedWaypointIndex(int waypointIndex)
 		{
-			return 0;
+			return Mathf.Clamp(waypointIndex, 0, waypointGroup.childCount - 1);
 		}
 
 		private void ApplyFocus()
 		{
+			NPCEvents npc = spawnedObject.GetComponent<NPCEvents>();
+			npc.tagToFocus = focusTag;
+			npc.objectsToFocus = focusObjects;
+			npc.SetFocusType((int)focusType);
 		}
 
 		private void FocusOnTaggedObjects()
 		{
+			if (HasObjectWithTag(focusTag))
+			{
+				ApplyFocus();
+			}
 		}
 
 		private void HandleTriggerStay(Collider other)
@@ -299,6 +315,10 @@ namespace PopulationEngine
 
 		private void FocusOnObjectList()
 		{
+			if (focusObjects.Length > 0)
+			{
+				ApplyFocus();
+			}
 		}
 
 		private Vector3 GetRaycastPosition()
@@ -317,7 +337,7 @@ namespace PopulationEngine
 
 		private bool IsFocusTag(string tag)
 		{
-			return false;
+			return focusType == FocusType.FocusOnTags && tag == focusTag;
 		}
 
 		private void ScheduleNextSpawn()
@@ -336,7 +356,7 @@ namespace PopulationEngine
 
 		public bool HasNextWaypoint(int waypointIndex)
 		{
-			return false;
+			return routeType != RouteType.GoThruRouteOnce || !IsLastWaypoint(waypointIndex);
 		}
 
 		private void BeginGeneration()
@@ -353,12 +373,12 @@ namespace PopulationEngine
 
 		public Vector3 GetLoopedWaypointPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(GetLoopedWaypointIndex(waypointIndex));
 		}
 
 		public Vector3 GetFollowingWaypointPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetNextWaypointPosition(waypointIndex);
 		}
 
 		private Vector3 GetCustomHeightPosition()
@@ -449,7 +469,7 @@ namespace PopulationEngine
 
 		public Transform GetShuffledWaypoint(int index)
 		{
-			return null;
+			return GetRandomWaypoint(index);
 		}
 
 		public void ResetCounters()
@@ -462,17 +482,17 @@ namespace PopulationEngine
 
 		public int GetWrappedNextIndex(int waypointIndex)
 		{
-			return 0;
+			return GetLoopedWaypointIndex(waypointIndex + 1);
 		}
 
 		public Vector3 GetWrappedNextPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(GetWrappedNextIndex(waypointIndex));
 		}
 
 		public int GetWrappedPreviousIndex(int waypointIndex)
 		{
-			return 0;
+			return GetLoopedWaypointIndex(waypointIndex - 1);
 		}
 
 		private void StartWithoutProximity()
@@ -483,11 +503,12 @@ namespace PopulationEngine
 
 		private void StartUnfocused()
 		{
+			spawnedObject.GetComponent<NPCEvents>().SetFocusType((int)FocusType.DoNotFocus);
 		}
 
 		public Transform GetTaggedRouteWaypoint(int index)
 		{
-			return null;
+			return GetWaypointAt(index);
 		}
 
 		private void DestroySpawnedObjects()
@@ -525,7 +546,7 @@ namespace PopulationEngine
 
 		public Transform GetActiveWaypoint(int index)
 		{
-			return null;
+			return GetWaypointAt(GetClampedWaypointIndex(index));
 		}
 
 		private Vector3 GetElevatedPosition()
@@ -540,7 +561,7 @@ namespace PopulationEngine
 
 		public bool HasPreviousWaypoint(int waypointIndex)
 		{
-			return false;
+			return routeType != RouteType.GoThruRouteOnce || !IsFirstWaypoint(waypointIndex);
 		}
 
 		private bool IsBelowElevation(Vector3 position)
@@ -550,7 +571,7 @@ namespace PopulationEngine
 
 		public Vector3 GetWaypointPositionByID(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(waypointIndex);
 		}
 
 		private void HandleTriggerExit(Collider other)
@@ -579,7 +600,7 @@ namespace PopulationEngine
 
 		public Transform GetWaypointByID(int index)
 		{
-			return null;
+			return GetWaypointAt(index);
 		}
 
 		private bool IsAwayFromObstacles(Vector3 position)
@@ -598,11 +619,27 @@ namespace PopulationEngine
 
 		public Vector3 GetCurrentWaypointPosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetWaypointPosition(GetClampedWaypointIndex(waypointIndex));
 		}
 
 		private void FocusSpawnedObject()
 		{
+			if (spawnedObject.GetComponent<NPCEvents>() == null)
+			{
+				return;
+			}
+			if (focusType == FocusType.FocusOnTags)
+			{
+				FocusOnTaggedObjects();
+			}
+			else if (focusType == FocusType.FocusOnObjects)
+			{
+				FocusOnObjectList();
+			}
+			else
+			{
+				StartUnfocused();
+			}
 		}
 
 		private Vector3 GetWaypointSpawnPosition()
@@ -634,7 +671,7 @@ namespace PopulationEngine
 
 		public bool DoesRouteEnd(int waypointIndex)
 		{
-			return false;
+			return routeType == RouteType.GoThruRouteOnce && IsLastWaypoint(waypointIndex);
 		}
 
 		private void ResetWaypoints()
@@ -654,7 +691,12 @@ namespace PopulationEngine
 
 		public int GetNextWaypointIndex(int waypointIndex)
 		{
-			return 0;
+			return routeType switch
+			{
+				RouteType.GoThruRouteLoop => GetWrappedNextIndex(waypointIndex),
+				RouteType.GoThruRouteOnce => GetClampedWaypointIndex(waypointIndex + 1),
+				_ => GetRandomWaypointIndex(waypointIndex)
+			};
 		}
 
 		private bool IsSpawnOnTag(string tag)
@@ -664,7 +706,7 @@ namespace PopulationEngine
 
 		public Vector3 GetNextRoutePosition(int waypointIndex)
 		{
-			return Vector3.zero;
+			return GetNextWaypointPosition(waypointIndex);
 		}
 
 		private void ContinueGeneration()
@@ -681,11 +723,18 @@ namespace PopulationEngine
 
 		private void AssignRoute()
 		{
+			NPCEvents npc = spawnedObject.GetComponent<NPCEvents>();
+			if (npc != null && waypointGroup != null)
+			{
+				npc.popGen = this;
+				npc.initialWaypointIndex = areaType == AreaType.SpawnAtWaypoints ? GetLoopedWaypointIndex(spawnIndex) : 0;
+				npc.canMove = true;
+			}
 		}
 
 		public bool IsRouteComplete(int waypointIndex)
 		{
-			return false;
+			return routeType == RouteType.GoThruRouteOnce && waypointIndex >= waypointGroup.childCount - 1;
 		}
 
 		public void ForceSpawn()
@@ -766,7 +815,7 @@ namespace PopulationEngine
 
 		public Transform GetNamedRouteWaypoint(int index)
 		{
-			return null;
+			return GetWaypointAt(index);
 		}
 
 		/// <summary>

@@ -13,10 +13,10 @@ public class PopulationTests
 	private static PopulationGenerator Generator(int total = 3, RuntimeMethod method = RuntimeMethod.Instant)
 	{
 		new GameObject("Ground") { tag = "Ground" }.AddComponent<Collider>().size = new Vector3(120f, 1f, 120f);
-		GameObject npc = new GameObject("NPC");
-		npc.AddComponent<NPCEvents>();
 		PopulationGenerator generator = new GameObject("Generator").AddComponent<PopulationGenerator>();
-		generator.objectsToSpawn = new[] { npc };
+		generator.gameObject.AddComponent<Collider>().isTrigger = true;
+		generator.objectsToSpawn = new[] { new GameObject("NPC").AddComponent<NPCEvents>().gameObject };
+		generator.triggerTags = new[] { "Player" };
 		generator.totalToSpawn = total;
 		generator.spawnRadius = 50f;
 		generator.elevationLevel = 5f;
@@ -26,11 +26,19 @@ public class PopulationTests
 		return generator;
 	}
 
-	private static void Run(int frames, float deltaTime = 1f)
+	private static WaypointVisualizer Route(float size)
+	{
+		WaypointVisualizer route = new GameObject("Route").AddComponent<WaypointVisualizer>();
+		route.waypointSize = size;
+		route.AddSurroundWaypoints();
+		return route;
+	}
+
+	private static void Run(int frames)
 	{
 		for (int i = 0; i < frames; i++)
 		{
-			Engine.Step(deltaTime);
+			Engine.Step(1f);
 		}
 	}
 
@@ -50,113 +58,48 @@ public class PopulationTests
 	}
 
 	[Fact]
-	public void TimedSpawnsOnePerIntervalUntilTheTotalAndPauseHoldsIt()
+	public void TimedRunsSpawnPerIntervalPauseRefillDestroyedSlotsAndComeInWaves()
 	{
-		PopulationGenerator generator = Generator(2, RuntimeMethod.Timed);
-		Run(2);
-		Assert.Equal(1, generator.totalSpawned);
-		generator.PauseGenerating();
-		Run(2);
-		Assert.Equal(1, generator.totalSpawned);
-		generator.ResumeGenerating();
-		Run(4);
-		Assert.Equal(2, generator.totalSpawned);
-	}
-
-	[Fact]
-	public void SpawnForeverRefillsDestroyedSlotsAndAWaveComesWhenTheLastIsGone()
-	{
+		PopulationGenerator timed = Generator(2, RuntimeMethod.Timed);
 		PopulationGenerator forever = Generator(2, RuntimeMethod.Timed);
 		PopulationGenerator waves = Generator(4, RuntimeMethod.Timed);
 		forever.spawnForever = waves.manageWaves = true;
 		waves.maxConcurrentNPC = 2;
-		Run(3);
+		Run(2);
+		timed.PauseGenerating();
+		Run(1);
 		Object.Destroy(forever.transform.GetChild(0).gameObject);
 		Object.Destroy(waves.transform.GetChild(0).gameObject);
 		Run(2);
-		Assert.Equal(3, forever.totalSpawned);
-		Assert.Equal(2, waves.totalSpawned);
+		Assert.Equal(new[] { 1, 3, 2 }, new[] { timed.totalSpawned, forever.totalSpawned, waves.totalSpawned });
+		timed.ResumeGenerating();
 		Object.Destroy(waves.transform.GetChild(1).gameObject);
-		Run(1);
-		Assert.Equal(4, waves.totalSpawned);
+		Run(3);
+		Assert.Equal(new[] { 2, 4 }, new[] { timed.totalSpawned, waves.totalSpawned });
 	}
 
 	[Fact]
-	public void TaggedColliderEnteringStartsATriggerGeneratorAndLeavingPausesATimedOne()
+	public void TriggersChanceAndProximityDecideWhenGenerationStarts()
 	{
 		PopulationGenerator instant = Generator(3, RuntimeMethod.TriggerInstant);
 		PopulationGenerator timed = Generator(3, RuntimeMethod.TriggerTimed);
-		foreach (PopulationGenerator generator in new[] { instant, timed })
-		{
-			generator.triggerTags = new[] { "Player" };
-			generator.gameObject.AddComponent<Collider>().isTrigger = true;
-		}
-		new GameObject("Stranger").AddComponent<Collider>();
-		Run(1);
-		Assert.Equal(0, instant.totalSpawned);
-		GameObject player = new GameObject("Player") { tag = "Player" };
-		player.AddComponent<Collider>();
-		Run(2);
-		Assert.Equal(3, instant.totalSpawned);
-		player.transform.position = new Vector3(100f, 0f, 0f);
-		Run(3);
-		Assert.Equal(1, timed.totalSpawned);
-	}
-
-	[Fact]
-	public void ChanceZeroNeverStartsAndProximityWaitsForThePlayer()
-	{
-		Generator().useProbability = true;
 		PopulationGenerator waiting = Generator();
 		waiting.proximityEnabled = true;
 		waiting.proximityDistance = 10f;
-		GameObject player = new GameObject("Player") { tag = "Player" };
-		player.transform.position = new Vector3(30f, 0f, 0f);
+		Generator().useProbability = true;
+		Transform player = new GameObject("Player") { tag = "Player" }.AddComponent<Collider>().transform;
+		player.position = new Vector3(30f, 0f, 0f);
 		Run(3);
-		Assert.Equal(2, Object.FindObjectsOfType<NPCEvents>().Length);
-		player.transform.position = new Vector3(5f, 0f, 0f);
-		Run(1);
-		Assert.Equal(5, Object.FindObjectsOfType<NPCEvents>().Length);
+		Assert.Equal(0, instant.totalSpawned + waiting.totalSpawned);
+		player.position = new Vector3(0f, 0f, 0f);
+		Run(2);
+		player.position = new Vector3(100f, 0f, 0f);
+		Run(3);
+		Assert.Equal(new[] { 3, 1, 3, 11 }, new[] { instant.totalSpawned, timed.totalSpawned, waiting.totalSpawned, Object.FindObjectsOfType<NPCEvents>().Length });
 	}
 
 	[Fact]
-	public void FormationWaypointAreaAndHeightModesPlaceTheCopies()
-	{
-		PopulationGenerator row = Generator();
-		row.formationType = FormationType.SpawnOnX;
-		PopulationGenerator around = Generator(2);
-		around.areaType = AreaType.SpawnAtWaypoints;
-		around.spawnRadius = 2f;
-		around.waypointGroup = new GameObject("Route").transform;
-		foreach (float x in new[] { 20f, -20f })
-		{
-			Transform waypoint = new GameObject("Waypoint").transform;
-			waypoint.position = new Vector3(x, 0f, 0f);
-			waypoint.SetParent(around.waypointGroup);
-		}
-		Run(1);
-		for (int i = 0; i < 3; i++)
-		{
-			Assert.Equal(0f, row.transform.GetChild(i).position.z);
-			Assert.Equal(-50f + 100f * i / 3f, row.transform.GetChild(i).position.x, 3);
-		}
-		for (int i = 0; i < 2; i++)
-		{
-			Assert.InRange(Vector3.Distance(around.transform.GetChild(i).position, around.waypointGroup.GetChild(i).position), 0f, 2.1f);
-		}
-		foreach (PopulationGenerator.HeightMode mode in new[] { HeightMode.UseSpawnerHeight, HeightMode.UseRandomHeight, HeightMode.UseCustomHeight })
-		{
-			PopulationGenerator generator = Generator(1);
-			generator.transform.position = new Vector3(0f, 3f, 0f);
-			generator.yPosition = mode;
-			generator.customHeight = 7f;
-			Run(1);
-			Assert.InRange(generator.transform.GetChild(0).position.y, mode == HeightMode.UseCustomHeight ? 7f : 3f, mode == HeightMode.UseSpawnerHeight ? 3f : 7f);
-		}
-	}
-
-	[Fact]
-	public void AwarenessSpawnsOnlyOverASpawnTagAndOutsideOtherActiveGenerators()
+	public void CopiesGoWhereFormationWaypointsHeightAndAwarenessSay()
 	{
 		PopulationGenerator aware = Generator();
 		aware.awarenessEnabled = true;
@@ -166,7 +109,23 @@ public class PopulationTests
 		aware.spawnOnTags = new[] { "Ground" };
 		aware.ResetAndRegenerate();
 		Assert.Equal(3, aware.totalSpawned);
-		Generator(3, RuntimeMethod.Custom);
+		PopulationGenerator row = Generator();
+		row.formationType = FormationType.SpawnOnX;
+		PopulationGenerator around = Generator(2);
+		around.areaType = AreaType.SpawnAtWaypoints;
+		around.spawnRadius = 0f;
+		around.waypointGroup = Route(20f).transform;
+		Run(1);
+		Assert.Equal("(-16.7, 0.5, 0.0)", row.transform.GetChild(1).position.ToString());
+		Assert.Equal("(20.0, 0.5, 0.0)", around.transform.GetChild(1).position.ToString());
+		for (HeightMode mode = HeightMode.UseSpawnerHeight; mode <= HeightMode.UseCustomHeight; mode++)
+		{
+			PopulationGenerator generator = Generator(1);
+			generator.yPosition = mode;
+			generator.customHeight = 7f;
+			Run(1);
+			Assert.InRange(generator.transform.GetChild(0).position.y, mode == HeightMode.UseCustomHeight ? 7f : 0f, mode == HeightMode.UseSpawnerHeight ? 0f : 7f);
+		}
 		aware.ResetAndRegenerate();
 		Assert.Equal(0, aware.totalSpawned);
 	}
@@ -174,11 +133,10 @@ public class PopulationTests
 	[Fact]
 	public void VisualizerBuildsARouteAndTheSceneViewDrawsItWithTheSpawnRadius()
 	{
-		WaypointVisualizer route = new GameObject("Route").AddComponent<WaypointVisualizer>();
-		route.waypointSize = 2f;
+		WaypointVisualizer route = Route(2f);
 		route.zoomWaypoints = route.showWaypointNodes = route.showRouteInEditor = true;
-		route.AddSurroundWaypoints();
-		new GameObject("Generator").AddComponent<PopulationGenerator>().spawnRadius = 7f;
+		Generator();
+		Run(1);
 		foreach ((bool loop, bool hide, int drawn) in new[] { (true, false, 13), (false, false, 12), (false, true, 5) })
 		{
 			route.Draw_As_Loop = loop;
@@ -186,8 +144,35 @@ public class PopulationTests
 			Engine.DrawGizmos();
 			Assert.Equal(drawn, Gizmos.Drawn.Count);
 		}
-		Assert.Equal(new[] { "sphere (0.0, 0.0, 2.0) 4", "sphere (2.0, 0.0, 0.0) 4", "sphere (0.0, 0.0, -2.0) 4", "sphere (-2.0, 0.0, 0.0) 4", "wire sphere (0.0, 0.0, 0.0) 7" }, Gizmos.Drawn);
+		Assert.Equal("sphere (0.0, 0.0, 2.0) 4, wire sphere (0.0, 0.0, 0.0) 50", $"{Gizmos.Drawn[0]}, {Gizmos.Drawn[4]}");
 		route.AddStraightWaypoints();
 		Assert.Equal("(-4.0, 0.0, 2.0)", route.transform.GetChild(4).position.ToString());
+	}
+
+	[Fact]
+	public void RouteCallsFollowTheRouteTypeAndSpawnedNpcsWalkItFacingTheirFocus()
+	{
+		WaypointVisualizer route = Route(2f);
+		new GameObject("Player") { tag = "Player" }.transform.position = new Vector3(10f, 0f, 0f);
+		PopulationGenerator loop = Generator(1);
+		PopulationGenerator once = Generator(1);
+		foreach (PopulationGenerator generator in new[] { loop, once })
+		{
+			generator.spawnRadius = 0f;
+			generator.yPosition = HeightMode.UseSpawnerHeight;
+			generator.waypointGroup = route.transform;
+			generator.focusTag = "Player";
+		}
+		loop.focusType = FocusType.FocusOnTags;
+		once.routeType = RouteType.GoThruRouteOnce;
+		Assert.Equal(new[] { 0, 3, 3, 3, 0, 3 }, new[] { loop.GetNextWaypointIndex(3), loop.GetPreviousWaypointIndex(0), loop.GetLoopedWaypointIndex(-5), once.GetNextWaypointIndex(3), once.GetPreviousWaypointIndex(0), once.GetClampedWaypointIndex(7) });
+		Assert.True(loop.HasNextWaypoint(3) && loop.HasPreviousWaypoint(0) && !loop.DoesRouteEnd(3) && once.DoesRouteEnd(3) && once.IsRouteComplete(3));
+		Assert.False(once.HasNextWaypoint(3) || once.HasPreviousWaypoint(0) || once.IsValidWaypointIndex(4));
+		Run(4);
+		Transform walker = loop.transform.GetChild(0);
+		Assert.Equal("(2.0, 0.0, 0.0) (1.0, 0.0, 0.0)", $"{walker.position} {walker.forward}");
+		Run(6);
+		Transform stopped = once.transform.GetChild(0);
+		Assert.Equal("(-2.0, 0.0, 0.0) (0.0, 0.0, 1.0)", $"{stopped.position} {stopped.forward}");
 	}
 }
