@@ -12,13 +12,13 @@ public class PopulationTests
 
 	private static PopulationGenerator Generator(int total = 3, RuntimeMethod method = RuntimeMethod.Instant)
 	{
-		new GameObject("Ground") { tag = "Ground" }.AddComponent<Collider>().size = new Vector3(120f, 1f, 120f);
+		new GameObject("Ground") { tag = "Ground" }.AddComponent<Collider>().size = new Vector3(1200f, 1f, 1200f);
 		PopulationGenerator generator = new GameObject("Generator").AddComponent<PopulationGenerator>();
 		generator.gameObject.AddComponent<Collider>().isTrigger = true;
 		generator.objectsToSpawn = new[] { new GameObject("NPC").AddComponent<NPCEvents>().gameObject };
 		generator.triggerTags = new[] { "Player" };
 		generator.totalToSpawn = total;
-		generator.spawnRadius = 50f;
+		generator.spawnRadius = 500f;
 		generator.elevationLevel = 5f;
 		generator.spawnWaitTime = 1f;
 		generator.useSpawnerParent = generator.runtimeEnabled = true;
@@ -50,7 +50,7 @@ public class PopulationTests
 		Run(1);
 		Transform copy = generator.transform.GetChild(2);
 		Assert.Equal(0.5f, copy.position.y);
-		Assert.InRange(Vector3.Distance(copy.position, new Vector3(0f, 0.5f, 0f)), 0f, 50f);
+		Assert.InRange(Vector3.Distance(copy.position, new Vector3(0f, 0.5f, 0f)), 0f, 500f);
 		Assert.Equal(5, Object.FindObjectsOfType<NPCEvents>().Length);
 		generator.ResetGenerator();
 		Assert.True(copy == null);
@@ -116,7 +116,7 @@ public class PopulationTests
 		around.spawnRadius = 0f;
 		around.waypointGroup = Route(20f).transform;
 		Run(1);
-		Assert.Equal("(-16.7, 0.5, 0.0)", row.transform.GetChild(1).position.ToString());
+		Assert.Equal("(-166.7, 0.5, 0.0)", row.transform.GetChild(1).position.ToString());
 		Assert.Equal("(20.0, 0.5, 0.0)", around.transform.GetChild(1).position.ToString());
 		for (HeightMode mode = HeightMode.UseSpawnerHeight; mode <= HeightMode.UseCustomHeight; mode++)
 		{
@@ -144,7 +144,7 @@ public class PopulationTests
 			Engine.DrawGizmos();
 			Assert.Equal(drawn, Gizmos.Drawn.Count);
 		}
-		Assert.Equal("sphere (0.0, 0.0, 2.0) 4, wire sphere (0.0, 0.0, 0.0) 50", $"{Gizmos.Drawn[0]}, {Gizmos.Drawn[4]}");
+		Assert.Equal("sphere (0.0, 0.0, 2.0) 4, wire sphere (0.0, 0.0, 0.0) 500", $"{Gizmos.Drawn[0]}, {Gizmos.Drawn[4]}");
 		route.AddStraightWaypoints();
 		Assert.Equal("(-4.0, 0.0, 2.0)", route.transform.GetChild(4).position.ToString());
 	}
