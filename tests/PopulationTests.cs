@@ -47,11 +47,12 @@ public class PopulationTests
 	{
 		PopulationGenerator generator = Generator();
 		Generator().runtimeEnabled = false;
+		Generator().spawnRadius = 0f;
 		Run(1);
 		Transform copy = generator.transform.GetChild(2);
 		Assert.Equal(0.5f, copy.position.y);
 		Assert.InRange(Vector3.Distance(copy.position, new Vector3(0f, 0.5f, 0f)), 0f, 500f);
-		Assert.Equal(5, Object.FindObjectsOfType<NPCEvents>().Length);
+		Assert.Equal(7, Object.FindObjectsOfType<NPCEvents>().Length);
 		generator.ResetGenerator();
 		Assert.True(copy == null);
 		Assert.Equal(0, generator.totalSpawned);
@@ -88,12 +89,12 @@ public class PopulationTests
 		waiting.proximityDistance = 10f;
 		Generator().useProbability = true;
 		Transform player = new GameObject("Player") { tag = "Player" }.AddComponent<Collider>().transform;
-		player.position = new Vector3(30f, 0f, 0f);
+		player.position = Vector3.right * 30f;
 		Run(3);
 		Assert.Equal(0, instant.totalSpawned + waiting.totalSpawned);
 		player.position = new Vector3(0f, 0f, 0f);
 		Run(2);
-		player.position = new Vector3(100f, 0f, 0f);
+		player.position = Vector3.right * 100f;
 		Run(3);
 		Assert.Equal(new[] { 3, 1, 3, 11 }, new[] { instant.totalSpawned, timed.totalSpawned, waiting.totalSpawned, Object.FindObjectsOfType<NPCEvents>().Length });
 	}
@@ -121,10 +122,11 @@ public class PopulationTests
 		for (HeightMode mode = HeightMode.UseSpawnerHeight; mode <= HeightMode.UseCustomHeight; mode++)
 		{
 			PopulationGenerator generator = Generator(1);
+			generator.transform.position = Vector3.up;
 			generator.yPosition = mode;
 			generator.customHeight = 7f;
 			Run(1);
-			Assert.InRange(generator.transform.GetChild(0).position.y, mode == HeightMode.UseCustomHeight ? 7f : 0f, mode == HeightMode.UseSpawnerHeight ? 0f : 7f);
+			Assert.InRange(generator.transform.GetChild(0).position.y, mode == HeightMode.UseCustomHeight ? 7f : 1f, mode == HeightMode.UseSpawnerHeight ? 1f : 7f);
 		}
 		aware.ResetAndRegenerate();
 		Assert.Equal(0, aware.totalSpawned);
@@ -153,7 +155,7 @@ public class PopulationTests
 	public void RouteCallsFollowTheRouteTypeAndSpawnedNpcsWalkItFacingTheirFocus()
 	{
 		WaypointVisualizer route = Route(2f);
-		new GameObject("Player") { tag = "Player" }.transform.position = new Vector3(10f, 0f, 0f);
+		new GameObject("Player") { tag = "Player" }.transform.position = Vector3.right * 10f;
 		PopulationGenerator loop = Generator(1);
 		PopulationGenerator once = Generator(1);
 		foreach (PopulationGenerator generator in new[] { loop, once })
@@ -166,7 +168,7 @@ public class PopulationTests
 		loop.focusType = FocusType.FocusOnTags;
 		once.routeType = RouteType.GoThruRouteOnce;
 		Assert.Equal(new[] { 0, 3, 3, 3, 0, 3 }, new[] { loop.GetNextWaypointIndex(3), loop.GetPreviousWaypointIndex(0), loop.GetLoopedWaypointIndex(-5), once.GetNextWaypointIndex(3), once.GetPreviousWaypointIndex(0), once.GetClampedWaypointIndex(7) });
-		Assert.True(loop.HasNextWaypoint(3) && loop.HasPreviousWaypoint(0) && !loop.DoesRouteEnd(3) && once.DoesRouteEnd(3) && once.IsRouteComplete(3));
+		Assert.True(loop.IsValidWaypointIndex(3) && loop.HasNextWaypoint(3) && loop.HasPreviousWaypoint(0) && !loop.DoesRouteEnd(3) && once.DoesRouteEnd(3) && once.IsRouteComplete(3));
 		Assert.False(once.HasNextWaypoint(3) || once.HasPreviousWaypoint(0) || once.IsValidWaypointIndex(4));
 		Run(4);
 		Transform walker = loop.transform.GetChild(0);
