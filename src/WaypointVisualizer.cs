@@ -1,5 +1,3 @@
-using System;
-using PopulationEngine;
 using UnityEngine;
 
 namespace PopulationEngine;
