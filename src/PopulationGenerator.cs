@@ -831,7 +831,7 @@ namespace PopulationEngine
 
 		public int totalToSpawn;
 
-		public PopulationGenerator.AreaType areaType;
+		public AreaType areaType;
 
 		/// <summary>
 		/// Decides whether spawned objects are placed under this generator's transform or left at
@@ -851,12 +851,12 @@ namespace PopulationEngine
 		public Transform waypointGroup;
 
 		[Header("Waypoint Path Type")]
-		public PopulationGenerator.RouteType routeType;
+		public RouteType routeType;
 
 		[Header("---------- RUNTIME SETTINGS ----------")]
 		public bool runtimeEnabled;
 
-		public PopulationGenerator.RuntimeMethod runtimeMethod;
+		public RuntimeMethod runtimeMethod;
 
 		/// <summary>
 		/// The Range attribute only clamps the inspector slider; values set from code are not
@@ -868,7 +868,7 @@ namespace PopulationEngine
 		public float spawnWaitTime;
 
 		[Header("---------- OBJECT HEIGHT POSITION ----------")]
-		public PopulationGenerator.HeightMode yPosition;
+		public HeightMode yPosition;
 
 		[Header("If using Custom Height")]
 		public float customHeight;
@@ -884,7 +884,7 @@ namespace PopulationEngine
 		public int maxConcurrentNPC;
 
 		[Header("---------- FORMATIONS ----------")]
-		public PopulationGenerator.FormationType formationType;
+		public FormationType formationType;
 
 		[Header("---------- PROXIMITY CHECK ----------")]
 		public bool proximityEnabled;
@@ -940,7 +940,7 @@ namespace PopulationEngine
 		public string[] triggerTags;
 
 		[Header("---------- AUTO-FOCUS SETTINGS ----------")]
-		public PopulationGenerator.FocusType focusType;
+		public FocusType focusType;
 
 		/// <summary>
 		/// Tag looked for when focusType is FocusOnTags.

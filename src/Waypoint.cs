@@ -17,7 +17,5 @@ namespace PopulationEngine
             Gizmos.color = color;
             Gizmos.DrawSphere(transform.position, waypointSize);
         }
-
-        public Waypoint() { }
     }
 }
