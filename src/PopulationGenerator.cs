@@ -305,7 +305,7 @@ namespace PopulationEngine
 
 		private bool IsOnSpawnTag(Vector3 position)
 		{
-			return Physics.Raycast(position + Vector3.up * elevationLevel, Vector3.down, out RaycastHit hit, elevationLevel * 2f) && FindSpawnSurface(hit.collider.tag);
+			return Physics.Raycast(position + Vector3.up * elevationLevel, Vector3.down, out RaycastHit hit, elevationLevel * 2f) && IsSpawnSurface(hit.collider.tag);
 		}
 
 		private Vector3 GetFormationPositionZ()
@@ -534,7 +534,7 @@ namespace PopulationEngine
 			}
 		}
 
-		private bool FindSpawnSurface(string tag)
+		private bool IsSpawnSurface(string tag)
 		{
 			return spawnOnTags.Length == 0 || IsSpawnOnTag(tag);
 		}
