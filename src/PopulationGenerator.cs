@@ -383,7 +383,7 @@ namespace PopulationEngine
 
 		private Vector3 GetCustomHeightPosition()
 		{
-			return spawnedObject.transform.position + Vector3.up * (customHeight - spawnedObject.transform.position.y);
+			return new Vector3(spawnedObject.transform.position.x, customHeight, spawnedObject.transform.position.z);
 		}
 
 		public void ManualGeneration()
@@ -393,7 +393,7 @@ namespace PopulationEngine
 
 		private Vector3 GetRandomHeightPosition()
 		{
-			return spawnedObject.transform.position + Vector3.up * (Random.Range(transform.position.y, customHeight) - spawnedObject.transform.position.y);
+			return new Vector3(spawnedObject.transform.position.x, Random.Range(transform.position.y, customHeight), spawnedObject.transform.position.z);
 		}
 
 		private bool IsTooCloseToSpawned(Vector3 position)
@@ -660,7 +660,7 @@ namespace PopulationEngine
 
 		private Vector3 GetSpawnerHeightPosition()
 		{
-			return spawnedObject.transform.position + Vector3.up * (transform.position.y - spawnedObject.transform.position.y);
+			return new Vector3(spawnedObject.transform.position.x, transform.position.y, spawnedObject.transform.position.z);
 		}
 
 		private Vector3 GetRandomOffset()
